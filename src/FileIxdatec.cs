@@ -21,7 +21,7 @@ namespace TrayApp
             using (var client = new System.Net.WebClient())
             {
                 client.Headers[System.Net.HttpRequestHeader.ContentType] = "application/json; charset=utf-8";
-                string result = client.UploadString("https://ixdatec.me/send-file/prep-upload", Newtonsoft.Json.JsonConvert.SerializeObject(new { fileSize =file.Length, fileName = file.Name }));
+                string result = client.UploadString(Properties.Settings.Default.UploadSite + "prep-upload", Newtonsoft.Json.JsonConvert.SerializeObject(new { fileSize =file.Length, fileName = file.Name }));
                 // Fills keyUpload, keyFile and position from the JSON reply by matching member
                 // names. Names missing from the reply leave those members null or zero.
                 Newtonsoft.Json.JsonConvert.PopulateObject(result, this);
@@ -32,7 +32,7 @@ namespace TrayApp
         {
             using (var client = new System.Net.WebClient())
             {
-                string url = string.Format("https://ixdatec.me/send-file/data-upload?position={0}&keyUpload={1}&keyFile={2}&", 0, keyUpload, keyFile);
+                string url = string.Format("{3}data-upload?position={0}&keyUpload={1}&keyFile={2}&", 0, keyUpload, keyFile, Properties.Settings.Default.UploadSite);
                 byte[] response = client.UploadFile(url, file.FullName);
 
                 // Success is judged only by the raw reply text starting with {"ok":true,.

@@ -49,17 +49,19 @@ namespace TrayApp
         {
             // The constructor itself sends the prep request, so a failure there faults the task.
             var magic = new FileIxdatec(new System.IO.FileInfo(file));
-            magic.UploadChunk();
+            // A refused upload faults the task too.
+            if (!magic.UploadChunk())
+                throw new IOException("The site refused the upload.");
             // url is assigned before the task completes, and the link handlers depend on it once
             // the result panel is visible.
-            url = string.Format("https://ixdatec.me/send-file/file/{0}/view", magic.keyFile);
+            url = string.Format("{0}file/{1}/view", Properties.Settings.Default.UploadSite, magic.keyFile);
         }
 
 
         void UpdateDisplay(Task t)
         {
-            // An exception from either request lands here as one generic message, and the window
-            // closes.
+            // An exception from either request, or a refused upload, lands here as one generic
+            // message, and the window closes.
             if (t.IsCanceled || t.IsFaulted)
             {
                 MessageBox.Show("אירעה שגיאה.");

@@ -36,5 +36,14 @@ namespace TrayApp.Properties {
                 this["WatermarkLocation"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://ixdatec.me/send-file/")]
+        public string UploadSite {
+            get {
+                return ((string)(this["UploadSite"]));
+            }
+        }
     }
 }
