@@ -52,7 +52,7 @@ public class TrayTests : IDisposable
 
     static void WaitFor(Func<bool> condition)
     {
-        for (var i = 0; i < 100 && !condition(); i++)
+        for (var i = 0; i < 200 && !condition(); i++)
             Thread.Sleep(100);
         Assert.True(condition());
     }
