@@ -82,7 +82,7 @@ namespace TrayApp
         Dispatcher dispatcher;
         String ip;
         internal NotifyIcon icon;
-        internal Timer pingTimer;
+        Timer pingTimer;
         public StatusOptions Status { get; private set; }
 
         [STAThread]
