@@ -48,13 +48,13 @@ namespace TrayApp
         void Upload(string file)
         {
             // The constructor itself sends the prep request, so a failure there faults the task.
-            var magic = new FileIxdatec(new System.IO.FileInfo(file));
+            var upload = new FileIxdatec(new System.IO.FileInfo(file));
             // A refused upload faults the task too.
-            if (!magic.UploadChunk())
+            if (!upload.UploadChunk())
                 throw new IOException("The site refused the upload.");
             // url is assigned before the task completes, and the link handlers depend on it once
             // the result panel is visible.
-            url = string.Format("{0}file/{1}/view", Properties.Settings.Default.UploadSite, magic.keyFile);
+            url = string.Format("{0}file/{1}/view", Properties.Settings.Default.UploadSite, upload.keyFile);
         }
 
 
