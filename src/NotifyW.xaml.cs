@@ -18,8 +18,8 @@ namespace TrayApp
         /// </summary>
         public static void ShowMessage(String text, MessageBoxImage type)
         {
-            var breadcrumb = new NotifyW(text, type);
-            breadcrumb.Show();
+            var notice = new NotifyW(text, type);
+            notice.Show();
         }
 
         private NotifyW(String message, MessageBoxImage type)
@@ -39,10 +39,9 @@ namespace TrayApp
             var screen = SystemParameters.WorkArea;
             // LCID 1037 puts the notice at the work area's left edge, otherwise its right edge;
             // either way it sits on the bottom edge.
-            var left = (CultureInfo.InstalledUICulture.LCID == 1037) ? 0 : (screen.Right - this.Width);
-            Left = left;
-    Top = screen.Bottom - this.Height;
-}
+            Left = (CultureInfo.InstalledUICulture.LCID == 1037) ? 0 : (screen.Right - this.Width);
+            Top = screen.Bottom - this.Height;
+        }
 
         private void Storyboard_Completed(object sender, EventArgs e)
         {
